@@ -1,6 +1,5 @@
 using IXTELIO_Comm_Fun;
 using Windows.Devices.Lights;
-using Windows.Devices.Lights.Effects;
 
 namespace TORNEREN
 {

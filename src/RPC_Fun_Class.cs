@@ -7,6 +7,11 @@ using System.IO.Pipes;
 namespace TORNEREN
 {
     /// <summary>
+    /// Type of RPC_Fun_Class.RGB_Sync_Event: the request string read on UWP_PipeName.
+    /// </summary>
+    public delegate void RGB_Sync_Event_Handler(string RGB_Sync_Text);
+
+    /// <summary>
     /// Receives one message per pipe connection on UWP_PipeName. Replies are sent by connecting as
     /// a client to another pipe.
     /// </summary>
@@ -35,13 +40,14 @@ namespace TORNEREN
             try
             {
                 string RGB_Sync_Text = "";
+                // One server instance serves every connection: closing it between connections
+                // would reset a client that connects meanwhile (as on Linux) instead of keeping it
+                // waiting. Each connection carries one request and one "OK", then is disconnected.
+                NamedPipeServerStream HIB_WIN32pipeServer = Create_PipeServer(UWP_PipeName);
                 // Run_Flag is checked only between connections. Clearing it does not interrupt a
                 // pending WaitForConnection.
                 while (Run_Flag)
                 {
-                    // A new server instance is made for each iteration. Each connection carries
-                    // one request and one "OK", then the instance is closed.
-                    NamedPipeServerStream HIB_WIN32pipeServer = Create_PipeServer(UWP_PipeName);
 
            
                     if (HIB_WIN32pipeServer != null)
@@ -61,8 +67,7 @@ namespace TORNEREN
                         //触发事件回调
                         RGB_Sync_Event?.Invoke(RGB_Sync_Text);
                     }
-                    HIB_WIN32pipeServer.Close();
-                    HIB_WIN32pipeServer.Dispose();
+                    HIB_WIN32pipeServer.Disconnect();
 
                 }
             }
