@@ -40,7 +40,7 @@ namespace TORNEREN.Tests
             Added_Ids[3] + "|Keyboard 5701|Undefined|true",
         };
 
-        public BlockingCollection<string> Output_Lines = new BlockingCollection<string>();
+        private BlockingCollection<string> Output_Lines = new BlockingCollection<string>();
 
         private string Devices_File = Path.GetTempFileName();
         private Process Program_Process;
