@@ -74,9 +74,6 @@ namespace TORNEREN
             // Null or disabled arrays are dropped without raising Device_Change_Event.
             if (Temp_Info.lampArray != null && Temp_Info.lampArray.IsEnabled)
             {
-                // IDs start at 1000 and follow list order: the first device gets 1000, the second
-                // 1001, the third 1002.
-                Temp_Device.Device_ID = Device_List.Count == 0 ? 1000 : Device_List.Count + 1000;
                 switch (Temp_Info.lampArray.LampArrayKind)
                 {
                     case LampArrayKind.Keyboard:
@@ -92,9 +89,16 @@ namespace TORNEREN
                         Temp_Device.Device_Category_ID = IXTELIO_Capability_Category_enum.IXTELIO_Capability_Category_NULL;
                         break;
                 }
-                Temp_Device.Device_Category_ID = IXTELIO_Capability_Category_enum.IXTELIO_Capability_Category_NULL;
                 Temp_Info.device_Capability = Temp_Device;
-                Device_List.Add(Temp_Info);
+                // Devices are added here after the await while the pipe thread reads the list, so
+                // every use of Device_List holds its lock.
+                lock (Device_List)
+                {
+                    // IDs start at 1000 and follow list order: the first device gets 1000, the
+                    // second 1001, the third 1002.
+                    Temp_Device.Device_ID = Device_List.Count == 0 ? 1000 : Device_List.Count + 1000;
+                    Device_List.Add(Temp_Info);
+                }
 
                 // Only the newly added device is passed. The App handler rebuilds the JSON from
                 // the full list.
@@ -116,13 +120,16 @@ namespace TORNEREN
             {
                 if (!Is_Device_Change)
                 {
-                    foreach (var v in Device_List)
+                    lock (Device_List)
                     {
-                        if (v.lampArray.IsEnabled)
+                        foreach (var v in Device_List)
                         {
-                            // Alpha is fixed at 255. The byte casts keep only the low 8 bits, so
-                            // 256 becomes 0 and -1 becomes 255.
-                            v.lampArray.SetColor(Color.FromArgb((byte)255, (byte)R, (byte)G, (byte)B));
+                            if (v.lampArray.IsEnabled)
+                            {
+                                // Alpha is fixed at 255. The byte casts keep only the low 8 bits, so
+                                // 256 becomes 0 and -1 becomes 255.
+                                v.lampArray.SetColor(Color.FromArgb((byte)255, (byte)R, (byte)G, (byte)B));
+                            }
                         }
                     }
                 }
@@ -140,9 +147,12 @@ namespace TORNEREN
             try
             {
                 List<Device_Capability_Desp> Device_Cap = new List<Device_Capability_Desp>();
-                foreach (var v in Device_List)
+                lock (Device_List)
                 {
-                    Device_Cap.Add(v.device_Capability);
+                    foreach (var v in Device_List)
+                    {
+                        Device_Cap.Add(v.device_Capability);
+                    }
                 }
 
                 Device_List_Json = Json_Fun.Get_Json_String(Device_Cap, typeof(List<Device_Capability_Desp>));

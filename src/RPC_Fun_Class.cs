@@ -43,7 +43,8 @@ namespace TORNEREN
                 // One server instance serves every connection: closing it between connections
                 // would reset a client that connects meanwhile (as on Linux) instead of keeping it
                 // waiting. Each connection carries one request and one "OK", then is disconnected.
-                NamedPipeServerStream HIB_WIN32pipeServer = Create_PipeServer(UWP_PipeName);
+                // The instance is released when the loop ends.
+                using NamedPipeServerStream HIB_WIN32pipeServer = Create_PipeServer(UWP_PipeName);
                 // Run_Flag is checked only between connections. Clearing it does not interrupt a
                 // pending WaitForConnection.
                 while (Run_Flag)
@@ -52,20 +53,29 @@ namespace TORNEREN
            
                     if (HIB_WIN32pipeServer != null)
                     {
-                        // Wait for a Sceene to connect
-                        if (!HIB_WIN32pipeServer.IsConnected)
+                        // A client that leaves early or sends a broken frame ends only its own
+                        // connection: it is logged, and the next client is served.
+                        try
                         {
-                            HIB_WIN32pipeServer.WaitForConnection();
+                            // Wait for a Sceene to connect
+                            if (!HIB_WIN32pipeServer.IsConnected)
+                            {
+                                HIB_WIN32pipeServer.WaitForConnection();
+                            }
+                            // Pipe Sever Get Connection
+                            RGB_Sync_Text = new Pipe_Fun_Class.StreamString(HIB_WIN32pipeServer).ReadString();
+
+                            // "OK" is written before the event runs, so the client gets it whether or
+                            // not the command succeeds.
+                            new Pipe_Fun_Class.StreamString(HIB_WIN32pipeServer).WriteString("OK");
+
+                            //触发事件回调
+                            RGB_Sync_Event?.Invoke(RGB_Sync_Text);
                         }
-                        // Pipe Sever Get Connection
-                        RGB_Sync_Text = new Pipe_Fun_Class.StreamString(HIB_WIN32pipeServer).ReadString();
-
-                        // "OK" is written before the event runs, so the client gets it whether or
-                        // not the command succeeds.
-                        new Pipe_Fun_Class.StreamString(HIB_WIN32pipeServer).WriteString("OK");
-
-                        //触发事件回调
-                        RGB_Sync_Event?.Invoke(RGB_Sync_Text);
+                        catch (Exception ex2)
+                        {
+                            Log_Fun.Save_to_Log("Satrt_RPC_Server", ex2.Message);
+                        }
                     }
                     HIB_WIN32pipeServer.Disconnect();
 
@@ -73,8 +83,8 @@ namespace TORNEREN
             }
             catch (Exception ex1)
             {
-                // The try wraps the whole loop, so any exception is logged and the server stops
-                // accepting connections.
+                // An exception outside a connection, as where the pipe could not be created, is
+                // logged and the server stops accepting connections.
                 Log_Fun.Save_to_Log("Satrt_RPC_Server", ex1.Message);
             }
 
@@ -120,9 +130,9 @@ namespace TORNEREN
             {
                 // "." is the local machine. Impersonation lets the server act with this process's
                 // identity.
-                var client = new NamedPipeClientStream(".", Pipe_Server_name, PipeDirection.InOut, PipeOptions.None, TokenImpersonationLevel.Impersonation);
+                using var client = new NamedPipeClientStream(".", Pipe_Server_name, PipeDirection.InOut, PipeOptions.None, TokenImpersonationLevel.Impersonation);
                 // Waits up to 60000 ms (60 s). On a timeout, the exception is logged and "" is
-                // returned.
+                // returned; the client is released either way.
                 client.Connect(60000);
                 //写入管道消息
                 new Pipe_Fun_Class.StreamString(client).WriteString(Pipe_Message);

@@ -29,6 +29,9 @@ namespace TORNEREN.Tests
             @"HID\VID_048D&PID_5701\kbd",
         };
 
+        // Device_Category_ID of each, from its kind: Keyboard, Chassis, Mouse, Undefined.
+        public static readonly int[] Added_Categories = { 1, 0, 2, 0 };
+
         private static readonly string[] Devices_Lines =
         {
             Added_Ids[0] + "|Keyboard 5711|Keyboard|true",
@@ -75,9 +78,10 @@ namespace TORNEREN.Tests
 
         /// <summary>
         /// Asks for the device list and reads what the program then writes to
-        /// IXTELIO_RGB_Sync_WIN32: (Device_ID, device id) of each device, in the list's order.
+        /// IXTELIO_RGB_Sync_WIN32: (Device_ID, device id, Device_Category_ID) of each device, in
+        /// the list's order.
         /// </summary>
-        public List<(int, string)> Device_List()
+        public List<(int, string, int)> Device_List()
         {
             using (NamedPipeServerStream Win32_Server = new NamedPipeServerStream(RPC_Fun_Class.WIN32_PipeName, PipeDirection.InOut))
             {
@@ -87,7 +91,7 @@ namespace TORNEREN.Tests
                 string List_Json = new Pipe_Fun_Class.StreamString(Win32_Server).ReadString();
                 new Pipe_Fun_Class.StreamString(Win32_Server).WriteString("OK");
                 return JsonDocument.Parse(List_Json).RootElement.EnumerateArray()
-                    .Select(v => (v.GetProperty("Device_ID").GetInt32(), v.GetProperty("Ext_Desp").GetProperty("Device_ID").GetString()))
+                    .Select(v => (v.GetProperty("Device_ID").GetInt32(), v.GetProperty("Ext_Desp").GetProperty("Device_ID").GetString(), v.GetProperty("Device_Category_ID").GetInt32()))
                     .ToList();
             }
         }
@@ -128,9 +132,9 @@ namespace TORNEREN.Tests
         }
 
         [Fact]
-        public void Device_List_Holds_Exactly_The_Discovered_Devices_From_1000()
+        public void Device_List_Holds_Exactly_The_Discovered_Devices_From_1000_With_Their_Kind()
         {
-            List<(int, string)> Expected = Program_Fixture.Added_Ids.Select((v, i) => (1000 + i, v)).ToList();
+            List<(int, string, int)> Expected = Program_Fixture.Added_Ids.Select((v, i) => (1000 + i, v, Program_Fixture.Added_Categories[i])).ToList();
             Assert.Equal(Expected, Program_Obj.Device_List());
         }
 
@@ -142,8 +146,12 @@ namespace TORNEREN.Tests
         }
 
         [Fact]
-        public void Bad_Messages_Are_Answered_And_Change_Nothing_And_The_Next_Command_Is_Served()
+        public void Bad_Messages_And_A_Client_That_Leaves_Early_Change_Nothing_And_The_Next_Command_Is_Served()
         {
+            using (NamedPipeClientStream Leaving_Client = new NamedPipeClientStream(".", RPC_Fun_Class.UWP_PipeName, PipeDirection.InOut))
+            {
+                Leaving_Client.Connect(20000);
+            }
             Assert.Equal("OK", Program_Obj.Send("this is not JSON"));
             Assert.Equal("OK", Program_Obj.Send("{\"Message_Type\":7,\"Color_Value_R\":9}"));
             Assert.Equal("OK", Program_Obj.Send("{\"Message_Type\":0,\"Color_Value_R\":1,\"Color_Value_G\":2,\"Color_Value_B\":3}"));
