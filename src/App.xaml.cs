@@ -62,7 +62,7 @@ namespace TORNEREN
             RPC_Fun_obj.RGB_Sync_Event += RPC_Fun_obj_RGB_Sync_Event;
             // WaitForConnection blocks, so the pipe loop needs its own thread. As a background
             // thread, it does not keep the process alive when the app exits.
-            Pipe_Thread = new Thread(RPC_Fun_obj.Satrt_RPC_Server);
+            Pipe_Thread = new Thread(RPC_Fun_obj.Start_RPC_Server);
             Pipe_Thread.IsBackground = true;
             Pipe_Thread.Start();
 

@@ -35,7 +35,7 @@ namespace TORNEREN
         /// <summary>
         /// 开启管道通信服务信息
         /// </summary>
-        public void Satrt_RPC_Server()
+        public void Start_RPC_Server()
         {
             try
             {
@@ -74,7 +74,7 @@ namespace TORNEREN
                         }
                         catch (Exception ex2)
                         {
-                            Log_Fun.Save_to_Log("Satrt_RPC_Server", ex2.Message);
+                            Log_Fun.Save_to_Log("Start_RPC_Server", ex2.Message);
                         }
                     }
                     HIB_WIN32pipeServer.Disconnect();
@@ -85,7 +85,7 @@ namespace TORNEREN
             {
                 // An exception outside a connection, as where the pipe could not be created, is
                 // logged and the server stops accepting connections.
-                Log_Fun.Save_to_Log("Satrt_RPC_Server", ex1.Message);
+                Log_Fun.Save_to_Log("Start_RPC_Server", ex1.Message);
             }
 
         }
