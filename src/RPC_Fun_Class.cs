@@ -144,7 +144,7 @@ namespace TORNEREN
             }
             catch (Exception ex1)
             {
-                Log_Fun.Save_to_Log("Create_PipeServer", ex1.Message);
+                Log_Fun.Save_to_Log("Send_To_Pipe_Server", ex1.Message);
 
             }
             // An empty string means no reply was received or the send failed.

@@ -177,7 +177,7 @@ namespace TORNEREN.Tests
                 Assert.Equal("", RPC_Fun_Class.Send_To_Pipe_Server("TORNEREN_Tests_No_Reply", "hello"));
                 Served.Wait();
             }
-            Assert.Contains("Create_PipeServer", File.ReadAllText(Log_File).Substring((int)Log_Length));
+            Assert.Contains("Send_To_Pipe_Server", File.ReadAllText(Log_File).Substring((int)Log_Length));
         }
     }
 }
