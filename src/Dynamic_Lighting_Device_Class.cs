@@ -32,8 +32,7 @@ namespace TORNEREN
             {
                 Device_List.Clear();
                 // The selector limits the watcher to LampArray devices.
-                string s2 = LampArray.GetDeviceSelector();
-                DL_Device_Watcher = DeviceInformation.CreateWatcher(s2);
+                DL_Device_Watcher = DeviceInformation.CreateWatcher(LampArray.GetDeviceSelector());
                 if (DL_Device_Watcher != null)
                 {
                     DL_Device_Watcher.Added += DL_Device_Watcher_Added;
@@ -68,7 +67,7 @@ namespace TORNEREN
             string Device_Id = Temp_Device.Ext_Desp["Device_ID"];
             if (Device_Id != null)
             {
-                Temp_Info.lampArray = await LampArray.FromIdAsync(Device_Id); ;
+                Temp_Info.lampArray = await LampArray.FromIdAsync(Device_Id);
             }
 
             // Null or disabled arrays are dropped without raising Device_Change_Event.
@@ -96,7 +95,7 @@ namespace TORNEREN
                 {
                     // IDs start at 1000 and follow list order: the first device gets 1000, the
                     // second 1001, the third 1002.
-                    Temp_Device.Device_ID = Device_List.Count == 0 ? 1000 : Device_List.Count + 1000;
+                    Temp_Device.Device_ID = Device_List.Count + 1000;
                     Device_List.Add(Temp_Info);
                 }
 
@@ -104,7 +103,7 @@ namespace TORNEREN
                 // the full list.
                 Device_Change_Event?.Invoke(ltEventargs);
             }
-            Temp_Info = null; ;
+            Temp_Info = null;
 
         }
 
@@ -128,7 +127,7 @@ namespace TORNEREN
                             {
                                 // Alpha is fixed at 255. The byte casts keep only the low 8 bits, so
                                 // 256 becomes 0 and -1 becomes 255.
-                                v.lampArray.SetColor(Color.FromArgb((byte)255, (byte)R, (byte)G, (byte)B));
+                                v.lampArray.SetColor(Color.FromArgb(255, (byte)R, (byte)G, (byte)B));
                             }
                         }
                     }
@@ -136,7 +135,6 @@ namespace TORNEREN
             }
             catch (Exception ex1)
             {
-                ;
             }
         }
 
