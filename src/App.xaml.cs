@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Microsoft.UI.Xaml;
-using Windows.Devices.Lights;
-using Windows.Foundation;
 using static TORNEREN.RPC_Fun_Class;
 
 namespace TORNEREN

@@ -1,5 +1,4 @@
 using Microsoft.UI.Xaml;
-using Windows.Foundation;
 
 // To learn more about WinUI, the WinUI project structure,
 // and more about our project templates, see: http://aka.ms/winui-project-info.

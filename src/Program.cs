@@ -1,10 +1,4 @@
-using TORNEREN;
-using Microsoft.UI.Dispatching;
-using Microsoft.UI.Xaml;
-using System;
 using System.Runtime.InteropServices;
-using System.Threading;
-using WinRT;
 
 namespace TORNEREN
 {

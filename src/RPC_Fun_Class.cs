@@ -1,4 +1,3 @@
-using IXTELIO_Comm_Fun;
 using System;
 using System.Security.Principal;
 using GCC_Main_COMM_Fun;
@@ -25,7 +24,7 @@ namespace TORNEREN
         /// <summary>
         /// 管道兼容消息
         /// </summary>
-        public event TORNEREN.RGB_Sync_Event_Handler RGB_Sync_Event;
+        public event RGB_Sync_Event_Handler RGB_Sync_Event;
 
         //RGB 管道服务器名
         public static string WIN32_PipeName = "IXTELIO_RGB_Sync_WIN32";
